@@ -51,7 +51,7 @@ public struct Scene { public string name; }
 public enum LoadSceneMode { Single }
 public static class SceneManager { public static Action<Scene, LoadSceneMode> sceneLoaded; public static void LoadScene(string name) { Console.WriteLine("scene: " + name); sceneLoaded?.Invoke(new() { name = name }, 0); } }
 }
-namespace UnityEngine.Networking { public static class NetworkServer { public static bool active; public static void Spawn(GameObject g) { } } }
+namespace UnityEngine.Networking { public static class NetworkServer { public static bool active; public static List<GameObject> spawned = []; public static void Spawn(GameObject g) => spawned.Add(g); } }
 namespace UnityEngine.Events { public struct UnityEvent { Action a; public void AddListener(Action l) => a += l; public void Invoke() => a?.Invoke(); } }
 namespace UnityEngine.UI { public class Button : MonoBehaviour { public Events.UnityEvent onClick; } }
 namespace UnityEngine.AddressableAssets { class Addressables; }
@@ -130,8 +130,7 @@ GlobalEventManager.onCharacterDeathGlobal?.Invoke(new() { victimMaster = m });
 }
 public class DamageReport { public CharacterMaster victimMaster; }
 public static class GlobalEventManager { public static Action<DamageReport> onCharacterDeathGlobal; }
-public class Interactor : MonoBehaviour;
-public class PurchaseInteraction : MonoBehaviour { public string displayNameToken; public UnityEngine.Events.UnityEvent onPurchase; public void OnInteractionBegin(Interactor activator) => onPurchase.Invoke(); }
+public class PurchaseInteraction : MonoBehaviour { public string displayNameToken; public UnityEngine.Events.UnityEvent onPurchase; }
 }
 namespace RoR2.CharacterAI
 {
