@@ -1,15 +1,7 @@
 using System.Collections;
-using BepInEx;
-using BepInEx.Configuration;
 using RoR2;
-using R2API;
-using RoR2.UI;
-using RoR2.ContentManagement;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.AddressableAssets;
-using UnityEngine.UI;
-using KinematicCharacterController;using System.Collections.Generic;
 
 namespace CocoaBoss
 {

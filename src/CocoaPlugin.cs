@@ -1,7 +1,5 @@
 using System.IO;
 using BepInEx;
-using BepInEx.Configuration;
-using System.Collections.Generic;using System.Collections;using RoR2.Orbs;using UnityEngine;using RoR2;using RoR2.CharacterAI;using System.Runtime.CompilerServices;using R2API;using RoR2.UI;using RoR2.ContentManagement;using UnityEngine.Networking;using UnityEngine.AddressableAssets;using BepInEx.Bootstrap;using RoR2.Stats;using UnityEngine.UI;using System.Linq;using KinematicCharacterController;
 
 namespace CocoaBoss
 {

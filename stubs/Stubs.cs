@@ -54,8 +54,6 @@ public static class SceneManager { public static Action<Scene, LoadSceneMode> sc
 namespace UnityEngine.Networking { public static class NetworkServer { public static bool active; public static List<GameObject> spawned = []; public static void Spawn(GameObject g) => spawned.Add(g); } }
 namespace UnityEngine.Events { public struct UnityEvent { Action a; public void AddListener(Action l) => a += l; public void Invoke() => a?.Invoke(); } }
 namespace UnityEngine.UI { public class Button : MonoBehaviour { public Events.UnityEvent onClick; } }
-namespace UnityEngine.AddressableAssets { class Addressables; }
-namespace KinematicCharacterController { class KinematicCharacterMotor; }
 namespace BepInEx
 {
 public class BepInPlugin(string guid, string name, string version) : Attribute { public string GUID = guid, Name = name; }
@@ -87,7 +85,6 @@ public void LogInfo(object o) => Console.WriteLine($"[Info   :{source}] {o}");
 public void LogWarning(object o) => Console.WriteLine($"[Warning:{source}] {o}");
 }
 }
-namespace BepInEx.Bootstrap { class Chainloader; }
 namespace RoR2
 {
 public class SceneDef : ScriptableObject { public string cachedName, nameToken; }
@@ -154,8 +151,6 @@ public class ContentPack { public string identifier; public GameObject[] bodyPre
 public static class ContentManager { public static Action<Action<IContentPackProvider>> collectContentPackProviders; }
 }
 namespace RoR2.Networking { public static class NetworkModCompatibilityHelper { public static IEnumerable<string> networkModList = []; } }
-namespace RoR2.Orbs { class Orb; }
-namespace RoR2.Stats { class StatDef; }
 namespace R2API
 {
 public static class LanguageAPI { public static Dictionary<string, string> tokens = []; public static void Add(string key, string value) => tokens[key] = value; }
